@@ -40,11 +40,6 @@ namespace Subassembly
           if (proxyFileLastWriteTime < proxySourceFileLastWriteTime)
             bCompile = true;
         }
-        else {
-          // With a library present but no template, nothing is loaded, so every forwarding method
-          // later calls Invoke on a null MethodInfo.
-          return;
-        }
       }
 
       if (bCompile)
@@ -96,9 +91,10 @@ namespace Subassembly
         System.CodeDom.Compiler.CompilerResults cr = provider.CompileAssemblyFromSource(compilerParameters, sourceCodes);
         if (cr.Errors.HasErrors)
         {
-          // Errors.ToString() gives the collection's type name, not the individual compiler
-          // messages.
-          throw new System.ApplicationException("Failed to compile assembly from source!" + cr.Errors.ToString());
+          string errors = "";
+          foreach (System.CodeDom.Compiler.CompilerError error in cr.Errors)
+            errors += System.Environment.NewLine + error.ToString();
+          throw new System.ApplicationException("Failed to compile assembly from source!" + errors);
         }
       }
     }
