@@ -64,8 +64,6 @@ namespace Subassembly
 
     private static void InitializeMethods(string dllFile)
     {
-      // Load failures are swallowed, leaving the fields null, so the problem only surfaces on the
-      // first forwarded call.
       try
       {
         System.Reflection.Assembly proxyDLL = System.Reflection.Assembly.LoadFrom(dllFile);
@@ -76,8 +74,9 @@ namespace Subassembly
         _GetOutputParametersMethod = proxy.GetMethod("GetOutputParameters");
         _subassemblyProxy = System.Activator.CreateInstance(proxy);
       }
-      catch (System.Exception)
+      catch (System.Exception e)
       {
+        throw new System.ApplicationException("Failed to load the proxy library " + dllFile + "!", e);
       }
     }
 
